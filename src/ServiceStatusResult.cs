@@ -1,0 +1,12 @@
+namespace WelsaBex
+{
+	public enum ServiceStatusResult
+	{
+		ServiceIsNotInstalled,
+		ServiceIsStarted,
+		ServiceIsStarting,
+		ServiceIsStopping,
+		ServiceIsStopped,
+		StatusUnknown
+	}
+}
