@@ -23,9 +23,9 @@ namespace WelsaBex
 
 			foreach (ServiceController service in serviceArr)
 			{
-				// CompareTo is culture-based and case-sensitive, so a name that differs only in
-				// letter case is not matched and callers report the service as not installed.
-				if (service.ServiceName.CompareTo(serviceName) == 0)
+				// Service names are compared ordinally and without regard to letter case, as
+				// Windows' service control manager compares them.
+				if (String.Equals(service.ServiceName, serviceName, StringComparison.OrdinalIgnoreCase))
 				{
 					retVal = service;
 					break;
@@ -58,7 +58,7 @@ namespace WelsaBex
 						service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMinutes(3));
 					}
 
-					return ServiceStatusResult.ServiceIsStarted;
+					return ServiceStatusResult.ServiceIsStopped;
 				}
 				catch (System.ServiceProcess.TimeoutException)
 				{
@@ -68,6 +68,8 @@ namespace WelsaBex
 							return ServiceStatusResult.ServiceIsStarted;
 						case ServiceControllerStatus.StartPending:
 							return ServiceStatusResult.ServiceIsStarting;
+						case ServiceControllerStatus.StopPending:
+							return ServiceStatusResult.ServiceIsStopping;
 						case ServiceControllerStatus.Stopped:
 							return ServiceStatusResult.ServiceIsStopped;
 						default:

@@ -73,8 +73,16 @@ namespace WelsaBex
 		{
 			this.SetStatus("MyService", "Running");
 
-			this.tool.StopWindowsService("MyService");
+			Assert.Equal(ServiceStatusResult.ServiceIsStopped, this.tool.StopWindowsService("MyService"));
 			Assert.Equal("Stopped", this.ReadStatus("MyService"));
+		}
+
+		[Fact]
+		public void NamesMatchWithoutRegardToLetterCase()
+		{
+			this.SetStatus("MyService", "Running");
+
+			Assert.Equal(ServiceStatusResult.ServiceIsStarted, this.tool.GetWindowsServiceStatus("myservice"));
 		}
 
 		[Fact]
