@@ -76,8 +76,9 @@ namespace WelsaBex
 							return ServiceStatusResult.StatusUnknown;
 					}
 				}
-				catch 
+				catch (Exception e)
 				{
+					Trace.WriteLine(DateTime.Now.ToString() + " - Fehler beim Stoppen des Dienstes: " + e.Message);
 					return ServiceStatusResult.StatusUnknown;
 				}
 				finally
